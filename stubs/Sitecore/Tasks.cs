@@ -1,0 +1,28 @@
+// Stand-in for Sitecore (Sitecore.Kernel): the items that the scheduler hands to a task, each made
+// from the Command or Schedule item it wraps.
+using Sitecore.Data.Items;
+
+namespace Sitecore.Tasks
+{
+    public class CommandItem
+    {
+        private readonly Item item;
+
+        public CommandItem(Item item)
+        {
+            this.item = item;
+        }
+    }
+
+    public class ScheduleItem
+    {
+        private readonly Item item;
+
+        public ScheduleItem(Item item)
+        {
+            this.item = item;
+        }
+
+        public string Name => item.Name;
+    }
+}
