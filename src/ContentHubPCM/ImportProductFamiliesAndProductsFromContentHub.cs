@@ -153,7 +153,7 @@ namespace ContentHubPCM
                             // collection while it is being enumerated.
                             foreach (var productItem in productFamilyItem.GetChildren().ToList())
                             {
-                                Log.Info("Inside - Execute Scheduled Task - deleting product item with id: " + productFamilyItem.ID, this);
+                                Log.Info("Inside - Execute Scheduled Task - deleting product item with id: " + productItem.ID, this);
                                 // Single throws if two hub families share this ID; the exception
                                 // is caught below and stops the rest of the cleanup.
                                 if (!chProductFamilies
@@ -163,7 +163,7 @@ namespace ContentHubPCM
                                 {
                                     productItem.Delete();
                                 }
-                                Log.Info("Inside - Execute Scheduled Task - Deleted product item with id: " + productFamilyItem.ID, this);
+                                Log.Info("Inside - Execute Scheduled Task - Deleted product item with id: " + productItem.ID, this);
                             }
                         }
                     }
