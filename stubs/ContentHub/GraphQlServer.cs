@@ -67,7 +67,15 @@ public sealed class GraphQlServer : IDisposable
         if (query == null || !query.Contains("allM_PCM_ProductFamily"))
             return (400, Errors("The query does not ask for allM_PCM_ProductFamily"));
 
-        var families = JsonNode.Parse(File.ReadAllText(contentPath))!.AsArray();
+        JsonArray families;
+        try
+        {
+            families = JsonNode.Parse(File.ReadAllText(contentPath))!.AsArray();
+        }
+        catch (Exception e) when (e is IOException or JsonException or InvalidOperationException)
+        {
+            return (500, Errors("The content file can't be read as a list of families: " + e.Message));
+        }
         foreach (var family in families)
         {
             // The query asks for each family's products with orderBy: ID_ASC.
