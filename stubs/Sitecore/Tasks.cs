@@ -4,13 +4,11 @@ using Sitecore.Data.Items;
 
 namespace Sitecore.Tasks
 {
+    // The task reads nothing of its command item.
     public class CommandItem
     {
-        private readonly Item item;
-
         public CommandItem(Item item)
         {
-            this.item = item;
         }
     }
 
