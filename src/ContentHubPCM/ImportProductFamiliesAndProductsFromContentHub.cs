@@ -175,10 +175,9 @@ namespace ContentHubPCM
             }
             catch (Exception ex)
             {
-                // Only the inner exception is logged; an exception without an inner one, such as a
-                // missing field on the root item, ends the run with no error entry.
-                if (ex.InnerException != null)
-                    Log.Error("Scheduler Exception: " + ex.InnerException.Message, this);
+                // The inner exception is logged where there is one (a failed request comes as an
+                // AggregateException), else the exception itself.
+                Log.Error("Scheduler Exception: " + (ex.InnerException ?? ex).Message, this);
             }
 
             Log.Info("Ended - Inside - Execute Scheduled Task", this);

@@ -82,7 +82,7 @@ namespace ContentHubPCM.Tests
                 var wrongToken = Root(endpoint.Url, "wrong-token");
                 var log = Execute(wrongToken);
                 Assert.Empty(wrongToken.GetChildren());
-                Assert.DoesNotContain("ERROR", log);
+                Assert.Contains("ERROR Scheduler Exception: Object reference not set", log);
                 Assert.Contains("INFO Ended - Inside - Execute Scheduled Task", log);
                 url = endpoint.Url;
             }
