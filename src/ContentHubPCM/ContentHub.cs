@@ -91,7 +91,10 @@ namespace ContentHubPCM
 
             // Result blocks the calling thread; a failure comes out as an AggregateException,
             // which the caller logs by its inner message.
+            using (httpClient)
+            using (myReqMsg)
             using (Task<HttpResponseMessage> response = httpClient.SendAsync(myReqMsg))
+            using (response.Result)
             {
                 // The status code is not checked; an error body is parsed as well, and its missing
                 // data fails later.
