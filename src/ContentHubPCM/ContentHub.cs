@@ -23,7 +23,7 @@ namespace ContentHubPCM
             // The token goes in a custom header, not in Authorization; an empty token is still
             // sent.
             httpClient.DefaultRequestHeaders.Add("X-GQL-Token", xGqlToken);
-            var obj = new
+            var requestBody = new
             {
                 operationName = "getallprodfamilies",
                 query = @"query getallprodfamilies {
@@ -86,7 +86,7 @@ namespace ContentHubPCM
             var myReqMsg = new HttpRequestMessage
             {
                 Method = HttpMethod.Post,
-                Content = new StringContent(JsonConvert.SerializeObject(obj), Encoding.UTF8, "application/json")
+                Content = new StringContent(JsonConvert.SerializeObject(requestBody), Encoding.UTF8, "application/json")
             };
 
             // Result blocks the calling thread; a failure comes out as an AggregateException,
