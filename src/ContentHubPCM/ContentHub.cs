@@ -99,8 +99,7 @@ namespace ContentHubPCM
                 // The status code is not checked; an error body is parsed as well, and its missing
                 // data fails later.
                 var responseBody = response.Result.Content.ReadAsStringAsync().Result;
-                var jsonData = JsonData.FromJson(responseBody);
-                return jsonData;
+                return JsonData.FromJson(responseBody);
             }
         }
     }
